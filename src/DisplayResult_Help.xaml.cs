@@ -1,0 +1,27 @@
+using System.Windows;
+using System.Windows.Controls;
+using System.Windows.Media.Animation;
+
+namespace ZendeRia
+{
+    /// <summary>
+    /// Interaction logic for DisplayResult_Help.xaml
+    /// </summary>
+    public partial class DisplayResult_Help : Page
+    {
+        public DisplayResult_Help()
+        {
+            InitializeComponent();
+        }
+
+        /// <summary>
+        /// Back goes to the results screen; Tag must hold the MainWindow, or the null cast makes
+        /// this click throw.
+        /// </summary>
+        private void Button_Back_Click(object sender, RoutedEventArgs e)
+        {
+            (this.Tag as MainWindow).sitenavigation = MainWindow.ShowFrame.DisplayResult;
+        }
+
+    }
+}
