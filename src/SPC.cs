@@ -638,7 +638,8 @@ namespace ZendeRia
 							}
 							else
 							{
-								if (index == XVars.Length - 1)
+								// The last source x pairs with the one before it, also for grid points past it.
+								if (index == this.XVals.Length - 1)
 								{
 									outtmp[j] = this.YVals[index - 1] * (XVars[j] - this.XVals[index]) / (this.XVals[index - 1] - this.XVals[index]) + this.YVals[index] * (XVars[j] - this.XVals[index - 1]) / (this.XVals[index] - this.XVals[index - 1]);
 								}
@@ -658,8 +659,6 @@ namespace ZendeRia
 										}
 										else
 										{
-											// Grid points past the last source x get 0 rather than
-											// an extrapolated value.
 											outtmp[j] = 0f;
 										}
 									}

@@ -82,7 +82,7 @@ namespace ZendeRia
                         this.Title = "RalsaRo™ Vérification référence";
                         break;
                 }
-                this._sitenavigation = ShowFrame.Welcome;
+                this.sitenavigation = ShowFrame.Welcome;
             }
         }
 
@@ -228,7 +228,7 @@ namespace ZendeRia
             System.Threading.Thread.CurrentThread.CurrentUICulture = new CultureInfo("de-DE");
 
             Process process = new Process();
-            process.StartInfo.FileName = Application.ResourceAssembly.Location;
+            process.StartInfo.FileName = Environment.ProcessPath;
             process.StartInfo.Arguments = "/de";
             process.Start();
             Application.Current.Shutdown();
@@ -240,7 +240,7 @@ namespace ZendeRia
             System.Threading.Thread.CurrentThread.CurrentUICulture = new CultureInfo("en");
 
             Process process = new Process();
-            process.StartInfo.FileName = Application.ResourceAssembly.Location;
+            process.StartInfo.FileName = Environment.ProcessPath;
             process.StartInfo.Arguments = "/en";
             process.Start();
             Application.Current.Shutdown();           
@@ -252,7 +252,7 @@ namespace ZendeRia
             System.Threading.Thread.CurrentThread.CurrentUICulture = new CultureInfo("fr");
 
             Process process = new Process();
-            process.StartInfo.FileName = Application.ResourceAssembly.Location;
+            process.StartInfo.FileName = Environment.ProcessPath;
             process.StartInfo.Arguments = "/fr";
             process.Start();
             Application.Current.Shutdown(); 
@@ -264,7 +264,7 @@ namespace ZendeRia
             System.Threading.Thread.CurrentThread.CurrentUICulture = new CultureInfo("es");
 
             Process process = new Process();
-            process.StartInfo.FileName = Application.ResourceAssembly.Location;
+            process.StartInfo.FileName = Environment.ProcessPath;
             process.StartInfo.Arguments = "/es";
             process.Start();
             Application.Current.Shutdown(); 
