@@ -338,8 +338,7 @@ namespace ZendeRia
         };
 
         /// <summary>
-        /// This chooses both the ftflgs byte and the layout in Write and get_lof; only the three
-        /// types they handle produce spectral data.
+        /// This chooses both the ftflgs byte and the layout in Write and get_lof.
         /// </summary>
         public filetype type;
 
@@ -418,8 +417,11 @@ namespace ZendeRia
 					}
                     break;
                 case filetype.SingleFileUnevenlySpaced:
+                case filetype.MultiFileUneventlySpacedCommonXArray:
+                case filetype.MultiFileUneventlySpaceUniqueXArray:
 					// The X array goes before the subheader, which is where ReadSpectraFromBytes
-					// looks for it.
+					// looks for it. The multifile types share this one X array and then lay out
+					// their spectra as MultiFileEvenlySpaced does.
 					int xIndex = 0;
 					while (xIndex < this.XVals.Length)
 					{
@@ -430,6 +432,10 @@ namespace ZendeRia
 						i += 4;
 						xIndex++;
 					}
+                    if (type != filetype.SingleFileUnevenlySpaced)
+                    {
+                        goto case filetype.MultiFileEvenlySpaced;
+                    }
                     subheader = get_subheader_data(0);
                     bufferSubheader = Marshal.AllocHGlobal(32);
                     Marshal.StructureToPtr(subheader, bufferSubheader, true);
@@ -470,8 +476,6 @@ namespace ZendeRia
 						spectrumIndex++;
 					}
                     break;
-                // Other types write no subheader or data, only the header and log block, matching
-                // get_lof.
                 default:
                     break;
             }
@@ -488,11 +492,8 @@ namespace ZendeRia
 
             if (this.LogData != null)
             {
-				// This drops the last character and leaves this.LogData shortened for later calls.
-				// get_lof and get_log_block_data already counted the full length, so the final
-				// byte of the file stays zero and ends the text. An empty LogData makes Substring
-				// throw here.
-				this.LogData = this.LogData.Substring(0, this.LogData.Length - 1);
+				// get_lof and get_log_block_data counted one byte more than the text, so the final
+				// byte of the file stays zero and ends the text.
 				char[] logChars = this.LogData.ToCharArray();
 				int charIndex = 0;
 				while (charIndex < logChars.Length)
@@ -559,14 +560,14 @@ namespace ZendeRia
         {
             SPC outspec = new SPC();
 
-            // The remainder is taken in float, so a step that is not exactly representable, such
-            // as 0.1, can leave a nonzero remainder. Any failed check returns an SPC with null
-            // XVals and YVals and an empty YValsList.
-            if ((end > start) && ((end - start) % stepsize == 0))
+            // The number of steps is rounded, since a step that float does not hold exactly, such
+            // as 0.1, leaves it a little off a whole number. Any failed check returns an SPC with
+            // null XVals and YVals and an empty YValsList.
+            if ((end > start) && (Math.Abs((end - start) / stepsize - Math.Round((end - start) / stepsize)) < 0.001))
             {
 
                 // Both ends are counted: (2500 - 1100) / 2 + 1 = 701 points.
-                int NPTS = (int)((end - start) / stepsize) + 1;
+                int NPTS = (int)Math.Round((end - start) / stepsize) + 1;
 
                 float[] XVars = new float[NPTS];
 
@@ -606,7 +607,7 @@ namespace ZendeRia
 						if (this.XVals.Contains(XVars[j]))
 						{
 							int match = Array.FindIndex(this.XVals, (float d) => d == XVars[j]);
-							outtmp[j] = this.YVals[match];
+							outtmp[j] = this.YValsList[i][match];
 						}
 						else
 						{
@@ -633,7 +634,7 @@ namespace ZendeRia
 									// x1) + y1*(x - x0)/(x1 - x0). With x0 1000, y0 0.2, x1 1002,
 									// y1 0.4 and x 1001 it gives 0.1 + 0.2 = 0.3. The branch
 									// choices assume XVals ascend.
-									outtmp[j] = this.YVals[index] * (XVars[j] - this.XVals[index + 1]) / (this.XVals[index] - this.XVals[index + 1]) + this.YVals[index + 1] * (XVars[j] - this.XVals[index]) / (this.XVals[index + 1] - this.XVals[index]);
+									outtmp[j] = this.YValsList[i][index] * (XVars[j] - this.XVals[index + 1]) / (this.XVals[index] - this.XVals[index + 1]) + this.YValsList[i][index + 1] * (XVars[j] - this.XVals[index]) / (this.XVals[index + 1] - this.XVals[index]);
 								}
 							}
 							else
@@ -641,7 +642,7 @@ namespace ZendeRia
 								// The last source x pairs with the one before it, also for grid points past it.
 								if (index == this.XVals.Length - 1)
 								{
-									outtmp[j] = this.YVals[index - 1] * (XVars[j] - this.XVals[index]) / (this.XVals[index - 1] - this.XVals[index]) + this.YVals[index] * (XVars[j] - this.XVals[index - 1]) / (this.XVals[index] - this.XVals[index - 1]);
+									outtmp[j] = this.YValsList[i][index - 1] * (XVars[j] - this.XVals[index]) / (this.XVals[index - 1] - this.XVals[index]) + this.YValsList[i][index] * (XVars[j] - this.XVals[index - 1]) / (this.XVals[index] - this.XVals[index - 1]);
 								}
 								else
 								{
@@ -649,13 +650,13 @@ namespace ZendeRia
 									// is index - 1 and index.
 									if (XVars[j] - this.XVals[index] < 0f)
 									{
-										outtmp[j] = this.YVals[index - 1] * (XVars[j] - this.XVals[index]) / (this.XVals[index - 1] - this.XVals[index]) + this.YVals[index] * (XVars[j] - this.XVals[index - 1]) / (this.XVals[index] - this.XVals[index - 1]);
+										outtmp[j] = this.YValsList[i][index - 1] * (XVars[j] - this.XVals[index]) / (this.XVals[index - 1] - this.XVals[index]) + this.YValsList[i][index] * (XVars[j] - this.XVals[index - 1]) / (this.XVals[index] - this.XVals[index - 1]);
 									}
 									else
 									{
 										if (index < this.XVals.Length - 1)
 										{
-											outtmp[j] = this.YVals[index] * (XVars[j] - this.XVals[index + 1]) / (this.XVals[index] - this.XVals[index + 1]) + this.YVals[index + 1] * (XVars[j] - this.XVals[index]) / (this.XVals[index + 1] - this.XVals[index]);
+											outtmp[j] = this.YValsList[i][index] * (XVars[j] - this.XVals[index + 1]) / (this.XVals[index] - this.XVals[index + 1]) + this.YValsList[i][index + 1] * (XVars[j] - this.XVals[index]) / (this.XVals[index + 1] - this.XVals[index]);
 										}
 										else
 										{
@@ -686,17 +687,16 @@ namespace ZendeRia
         /// <returns>the log block structor</returns>
         LOGSTC get_log_block_data()
         {
-            // Write calls this before it shortens LogData, so both sizes use the full length, as
-            // get_lof does.
+            // Both sizes count the text and its terminating zero, as get_lof does.
             LOGSTC lgstc = new LOGSTC();
 
             if (this.LogData != null)
             {
-                // logsizd counts the 64-byte block plus the text, and logsizm rounds that up to a
-                // multiple of 4096. 100 characters give 164 and 4096; 4100 characters give 4164
-                // and 8192.
-                lgstc.logsizd = (uint)(64 + this.LogData.Length);
-                lgstc.logsizm = (uint)(4096 * Math.Ceiling((64 + this.LogData.Length) / 4096.0));
+                // logsizd counts the 64-byte block plus the text and its zero, and logsizm rounds
+                // that up to a multiple of 4096. 100 characters give 165 and 4096; 4100
+                // characters give 4165 and 8192.
+                lgstc.logsizd = (uint)(64 + this.LogData.Length + 1);
+                lgstc.logsizm = (uint)(4096 * Math.Ceiling((64 + this.LogData.Length + 1) / 4096.0));
             }
             else
             {
@@ -724,8 +724,8 @@ namespace ZendeRia
         {
             SPCHDR hdr = new SPCHDR();
 
-            // Only three types have their own byte. MultiFileEvenlySpaced and
-            // MultiFileUneventlySpaceUniqueXArray both get 0x00.
+            // MultiFileEvenlySpaced gets 0x00, and MultiFileUneventlySpaceUniqueXArray the 0x94 of
+            // the common X array, the only one this class holds.
             hdr.ftflgs = getFileType(type);
 
             hdr.fversn = (byte)0x4B;
@@ -768,9 +768,9 @@ namespace ZendeRia
             hdr.fspare = spare;
 
             hdr.fcmnt = new char[130];
-            // A comment longer than 130 characters throws IndexOutOfRangeException, and one of
-            // exactly 130 leaves no terminating null.
-            for (int i = 0; i < this.Comment.Length; i++)
+            // A comment longer than 130 characters is cut to 130, and one of 130 leaves no
+            // terminating null.
+            for (int i = 0; i < this.Comment.Length && i < hdr.fcmnt.Length; i++)
             {
                 hdr.fcmnt[i] = this.Comment[i];
             }
@@ -859,7 +859,13 @@ namespace ZendeRia
                     lof += (uint)(YValsList[0].Length * 4);
                     break;
                 case filetype.SingleFileUnevenlySpaced:
+                case filetype.MultiFileUneventlySpacedCommonXArray:
+                case filetype.MultiFileUneventlySpaceUniqueXArray:
                     lof += (uint)(XVals.Length * 4);
+                    if (type != filetype.SingleFileUnevenlySpaced)
+                    {
+                        goto case filetype.MultiFileEvenlySpaced;
+                    }
                     lof += 32;
                     lof += (uint)(YValsList[0].Length * 4);
                     break;
@@ -871,8 +877,6 @@ namespace ZendeRia
                     }
                     break;
                 default:
-                    // Other types add no data bytes, matching Write, which writes only header and
-                    // log block for them.
                     break;
             }
 
@@ -883,9 +887,8 @@ namespace ZendeRia
 
             if (LogData != null)
             {
-                // The full LogData length is counted, although Write emits one character fewer and
-                // leaves the last byte zero.
-                lof += (uint)(64 + LogData.Length);
+                // One byte more than the text, which Write leaves zero to end it.
+                lof += (uint)(64 + LogData.Length + 1);
             }
             else
             {
@@ -940,6 +943,10 @@ namespace ZendeRia
             {
                 throw new InvalidDataException("SPC point count exceeds the data length.");
             }
+            // Nothing of a file read before into this instance stays.
+            YValsList = new List<float[]>();
+            LogData = null;
+            IntegrationTime = null;
             type = getFileType(header.ftflgs);
             Date = getDate(header.fdate);
             XLabel = getXLabel(header.fxtype);
@@ -1026,7 +1033,8 @@ namespace ZendeRia
 
             Marshal.FreeHGlobal(p3);
 
-            if (logdata.logsizd != 0)
+            // A flogoff of zero means the file has no log block.
+            if (header.flogoff != 0 && logdata.logsizd != 0)
             {
                 // Text starts 64 + logbins bytes into the block. With flogoff 3344, logsizd 164
                 // and logbins 0, 100 bytes are read from 3408. The length is clamped between 0 and
@@ -1047,8 +1055,8 @@ namespace ZendeRia
 
                     Marshal.FreeHGlobal(p4);
 
-                    // A missing line or an unparsable number is ignored, and IntegrationTime keeps
-                    // its previous value.
+                    // A missing line or an unparsable number is ignored, and IntegrationTime stays
+                    // null.
                     try
                     {
                         var logLines = LogData.Split(new[] { "\r\n" }, StringSplitOptions.None).ToList();
@@ -1066,8 +1074,7 @@ namespace ZendeRia
             }
 
             // YVals becomes the same array as YValsList[0], so subtract also changes what Write
-            // writes. Since spectra are only ever appended, after a second read into one instance
-            // this is still the first file's spectrum. If no spectrum was ever added, this throws.
+            // writes. If the file holds no spectrum, this throws.
             YVals = YValsList[0];
             
         } 
@@ -1104,6 +1111,7 @@ namespace ZendeRia
 
         /// <summary>
         /// Types without a case are written as 0x00, which reads back as SingleFileEvenlySpaced.
+        /// The unique-X type is written with the common X array, since the class holds one.
         /// </summary>
         byte getFileType(filetype ftype)
         {
@@ -1118,6 +1126,7 @@ namespace ZendeRia
                     _bytetype = (byte)0x80;
                     break;
                 case filetype.MultiFileUneventlySpacedCommonXArray:
+                case filetype.MultiFileUneventlySpaceUniqueXArray:
                     _bytetype = (byte)0x94;
                     break;
                 default:
@@ -1390,10 +1399,15 @@ namespace ZendeRia
             int hour = Convert.ToInt32(bitsstring.Substring(21, 5), 2);
             int min = Convert.ToInt32(bitsstring.Substring(26, 6), 2);
 
-            // A zero year, month or day, an hour above 23 or a minute above 59 makes DateTime
-            // throw ArgumentOutOfRangeException, which the reader does not catch, so an fdate of 0
-            // fails the read.
-            dt = new DateTime(year, month, day, hour, min, 0);
+            // A zero year, month or day, an hour above 23 or a minute above 59, as in an fdate of
+            // 0, is no date, and the default DateTime stands.
+            try
+            {
+                dt = new DateTime(year, month, day, hour, min, 0);
+            }
+            catch (ArgumentOutOfRangeException)
+            {
+            }
 
 
 
