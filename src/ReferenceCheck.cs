@@ -1,5 +1,7 @@
 using System;
+using System.Collections.Generic;
 using System.Linq;
+using System.Runtime.Serialization;
 
 namespace ZendeRia
 {
@@ -138,6 +140,29 @@ namespace ZendeRia
         private static Result toResult(bool passed)
         {
             return passed ? Result.passed : Result.failed;
+        }
+
+        /// <summary>
+        /// Lets the BinaryFormatter that opens a result file build only the types a check is made
+        /// of; any other type in the file stops the read.
+        /// </summary>
+        public class ResultFileBinder : SerializationBinder
+        {
+            private static readonly Type[] CheckTypes =
+            {
+                typeof(ReferenceCheck), typeof(ReferenceType), typeof(ReferenceResult), typeof(Result),
+                typeof(SPC), typeof(SPC.filetype), typeof(SPC.XLabels), typeof(SPC.YLabels), typeof(List<float[]>)
+            };
+
+            public override Type BindToType(string assemblyName, string typeName)
+            {
+                Type type = Type.GetType(typeName + ", " + assemblyName);
+                if (!CheckTypes.Contains(type))
+                {
+                    throw new SerializationException(typeName + " is no part of a reference check.");
+                }
+                return type;
+            }
         }
     }
 }

@@ -27,6 +27,9 @@ namespace ZendeRia
 
         public ReferenceCheck result;
 
+        // The spectra of an opened result file go to this folder of the program's own.
+        private static readonly string ResultFolder = Path.Combine(AppContext.BaseDirectory, "Result");
+
         public ReferenceCheck RefCheck = new ReferenceCheck();
         public Welcome WelcomeFrame = new Welcome();
         public UploadZip UploadZipFileFrame = new UploadZip();
@@ -43,17 +46,18 @@ namespace ZendeRia
             InitializeComponent();
             if (file != "")
             {
-                using (Stream stream = File.Open(file, FileMode.Open))
+                using (Stream stream = File.Open(file, FileMode.Open, FileAccess.Read))
                 {
                     var bin = new System.Runtime.Serialization.Formatters.Binary.BinaryFormatter();
+                    bin.Binder = new ReferenceCheck.ResultFileBinder();
 
                     result = (ReferenceCheck)bin.Deserialize(stream);
                 }
-                if (Directory.Exists("Result"))
+                if (Directory.Exists(ResultFolder))
                 {
-                    Directory.Delete("Result", true);
+                    Directory.Delete(ResultFolder, true);
                 }
-                Directory.CreateDirectory("Result");
+                Directory.CreateDirectory(ResultFolder);
                 Writefiles();
                 if (result.RefType == ReferenceCheck.ReferenceType.onDesk)
                 {
@@ -90,71 +94,71 @@ namespace ZendeRia
         {
             if (result.BlackReferenceSpectra.XVals != null)
             {
-                result.BlackReferenceSpectra.Write(Path.Combine("Result", "BlackReferenceSpetra.spc"));
+                result.BlackReferenceSpectra.Write(Path.Combine(ResultFolder, "BlackReferenceSpetra.spc"));
             }
             if (result.Sapphire_InternalDark.XVals != null)
             {
-                result.Sapphire_InternalDark.Write(Path.Combine("Result", "Sapphire_InternalDark.spc"));
+                result.Sapphire_InternalDark.Write(Path.Combine(ResultFolder, "Sapphire_InternalDark.spc"));
             }
             if (result.Sapphire_InternalWhite.XVals != null)
             {
-                result.Sapphire_InternalWhite.Write(Path.Combine("Result", "Sapphire_InternalWhite.spc"));
+                result.Sapphire_InternalWhite.Write(Path.Combine(ResultFolder, "Sapphire_InternalWhite.spc"));
             }
             if (result.Sapphire_ReflectanceBlack.XVals != null)
             {
-                result.Sapphire_ReflectanceBlack.Write(Path.Combine("Result", "Sapphire_ReflectanceBlack.spc"));
+                result.Sapphire_ReflectanceBlack.Write(Path.Combine(ResultFolder, "Sapphire_ReflectanceBlack.spc"));
             }
             if (result.Sapphire_ReflectanceBlackManure.XVals != null)
             {
-                result.Sapphire_ReflectanceBlackManure.Write(Path.Combine("Result", "Sapphire_ReflectanceBlackManure.spc"));
+                result.Sapphire_ReflectanceBlackManure.Write(Path.Combine(ResultFolder, "Sapphire_ReflectanceBlackManure.spc"));
             }
             if (result.Sapphire_ReflectanceDark.XVals != null)
             {
-                result.Sapphire_ReflectanceDark.Write(Path.Combine("Result", "Sapphire_ReflectanceDark.spc"));
+                result.Sapphire_ReflectanceDark.Write(Path.Combine(ResultFolder, "Sapphire_ReflectanceDark.spc"));
             }
             if (result.Sapphire_ReflectanceDarkManure.XVals != null)
             {
-                result.Sapphire_ReflectanceDarkManure.Write(Path.Combine("Result", "Sapphire_ReflectanceDarkManure.spc"));
+                result.Sapphire_ReflectanceDarkManure.Write(Path.Combine(ResultFolder, "Sapphire_ReflectanceDarkManure.spc"));
             }
             if (result.Sapphire_ReflectanceGrey.XVals != null)
             {
-                result.Sapphire_ReflectanceGrey.Write(Path.Combine("Result", "Sapphire_ReflectanceGrey.spc"));
+                result.Sapphire_ReflectanceGrey.Write(Path.Combine(ResultFolder, "Sapphire_ReflectanceGrey.spc"));
             }
             if (result.Sapphire_ReflectanceWhite.XVals != null)
             {
-                result.Sapphire_ReflectanceWhite.Write(Path.Combine("Result", "Sapphire_ReflectanceWhite.spc"));
+                result.Sapphire_ReflectanceWhite.Write(Path.Combine(ResultFolder, "Sapphire_ReflectanceWhite.spc"));
             }
             if (result.Sapphire_WLStandard.XVals != null)
             {
-                result.Sapphire_WLStandard.Write(Path.Combine("Result", "Sapphire_WLStandard.spc"));
+                result.Sapphire_WLStandard.Write(Path.Combine(ResultFolder, "Sapphire_WLStandard.spc"));
             }
             if (result.Turnstep_InternalDark.XVals != null)
             {
-                result.Turnstep_InternalDark.Write(Path.Combine("Result", "Turnstep_InternalDark.spc"));
+                result.Turnstep_InternalDark.Write(Path.Combine(ResultFolder, "Turnstep_InternalDark.spc"));
             }
             if (result.Turnstep_InternalWhite.XVals != null)
             {
-                result.Turnstep_InternalWhite.Write(Path.Combine("Result", "Turnstep_InternalWhite.spc"));
+                result.Turnstep_InternalWhite.Write(Path.Combine(ResultFolder, "Turnstep_InternalWhite.spc"));
             }
             if (result.Turnstep_ReflectanceBlack.XVals != null)
             {
-                result.Turnstep_ReflectanceBlack.Write(Path.Combine("Result", "Turnstep_ReflectanceBlack.spc"));
+                result.Turnstep_ReflectanceBlack.Write(Path.Combine(ResultFolder, "Turnstep_ReflectanceBlack.spc"));
             }
             if (result.Turnstep_ReflectanceDark.XVals != null)
             {
-                result.Turnstep_ReflectanceDark.Write(Path.Combine("Result", "Turnstep_ReflectanceDark.spc"));
+                result.Turnstep_ReflectanceDark.Write(Path.Combine(ResultFolder, "Turnstep_ReflectanceDark.spc"));
             }
             if (result.Turnstep_ReflectanceWhite.XVals != null)
             {
-                result.Turnstep_ReflectanceWhite.Write(Path.Combine("Result", "Turnstep_ReflectanceWhite.spc"));
+                result.Turnstep_ReflectanceWhite.Write(Path.Combine(ResultFolder, "Turnstep_ReflectanceWhite.spc"));
             }
             if (result.Turnstep_WLStandard.XVals != null)
             {
-                result.Turnstep_WLStandard.Write(Path.Combine("Result", "Turnstep_WLStandard.spc"));
+                result.Turnstep_WLStandard.Write(Path.Combine(ResultFolder, "Turnstep_WLStandard.spc"));
             }
             if (result.WhiteReferenceSpectra.XVals != null)
             {
-                result.WhiteReferenceSpectra.Write(Path.Combine("Result", "WhiteReferenceSpectra.spc"));
+                result.WhiteReferenceSpectra.Write(Path.Combine(ResultFolder, "WhiteReferenceSpectra.spc"));
             }
         }
 

@@ -163,8 +163,8 @@ namespace ZendeRia.Tests
         }
 
         /// <summary>
-        /// DisplayResult.Sendmail serializes the check, MainWindow(file) reads it back and writes
-        /// its spectra as .spc files.
+        /// DisplayResult.Sendmail serializes the check, MainWindow(file) reads it back, taking only
+        /// the types of a check, and writes its spectra as .spc files.
         /// </summary>
         [Fact]
         public void ASentCheckOpensAgainWithItsResultAndSpectra()
@@ -175,7 +175,14 @@ namespace ZendeRia.Tests
 #pragma warning disable SYSLIB0011
             new BinaryFormatter().Serialize(stream, check);
             stream.Position = 0;
-            ReferenceCheck opened = (ReferenceCheck)new BinaryFormatter().Deserialize(stream);
+            BinaryFormatter reader = new BinaryFormatter();
+            reader.Binder = new ResultFileBinder();
+            ReferenceCheck opened = (ReferenceCheck)reader.Deserialize(stream);
+            // A file that holds anything else is refused before it is built.
+            stream = new MemoryStream();
+            new BinaryFormatter().Serialize(stream, new System.Collections.Generic.List<string> { "HLRefCheckResult" });
+            stream.Position = 0;
+            Assert.Throws<System.Runtime.Serialization.SerializationException>(() => reader.Deserialize(stream));
 #pragma warning restore SYSLIB0011
 
             Assert.Equal(ReferenceType.onSPFH, opened.RefType);
