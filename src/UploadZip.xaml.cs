@@ -76,7 +76,16 @@ namespace ZendeRia
                 // later files are not read.
                 for (int i = 0; i < files.Length; i++)
                 {
-                    bool result=Readfile(files[i]);
+                    bool result = false;
+                    try
+                    {
+                        result = Readfile(files[i]);
+                    }
+                    catch
+                    {
+                        // A damaged archive, or a spectrum in it that cannot be read, is rejected
+                        // like any other wrong file.
+                    }
                     if (result)
                     {
                         readzipfileok = true;
@@ -114,7 +123,7 @@ namespace ZendeRia
             // returns false without opening the file.
             if (thisFile.Extension.ToLower() == ".zip")
             {
-                ZipFile zip = new ZipFile(file);
+                using ZipFile zip = new ZipFile(file);
                 int counter = 0;
                 bool sapphire = false;
                 // Any entry name containing "Sapphire" (case-sensitive) switches the whole archive
@@ -285,6 +294,8 @@ namespace ZendeRia
             {
                 Console.WriteLine("Error while loading file " + e.FileName);
                 Console.WriteLine("Errormessage: " + ex.Message);
+                // A spectrum that could not be read whole rejects the archive.
+                throw;
             }
             finally
             {
@@ -309,7 +320,15 @@ namespace ZendeRia
             if (result == true)
             {
                 // The dialog allows one file only, so only FileName is read.
-                bool readzipfileok=Readfile(openFileDialog.FileName);
+                bool readzipfileok = false;
+                try
+                {
+                    readzipfileok = Readfile(openFileDialog.FileName);
+                }
+                catch
+                {
+                    // A damaged archive is rejected like the drop rejects it.
+                }
                 if (readzipfileok)
                 {
                     TextBlock_DragNDrop.Visibility = Visibility.Hidden;
