@@ -26,6 +26,7 @@ namespace ZendeRia.Tests
             spectrum.LogData = "SERIAL=42\r\nINTEGTIME=12.5\r\n";
             string file = Path.GetTempFileName();
 
+            // A second write finds the log text as the first one did.
             Assert.True(spectrum.Write(file));
             Assert.True(spectrum.Write(file));
             SPC read = new SPC();
@@ -132,7 +133,6 @@ namespace ZendeRia.Tests
             spectrum.XVals = new float[] { 1000, 1001, 1002, 1003, 1004, 1005 };
             spectrum.YVals = new float[] { 0, 1, 4, 9, 16, 25 };
             spectrum.YValsList.Add(spectrum.YVals);
-
             spectrum.YValsList.Add(new float[] { 0, 2, 4, 6, 8, 10 });
 
             SPC grid = spectrum.interpolate(1000.5f, 1002.5f, 1);
