@@ -28,8 +28,6 @@ namespace ZendeRia
         public ErrorColor(TimeSpan time, System.Windows.Media.Color GradientColorFrom, System.Windows.Media.Color GradientColorTo)
         {
 
-            System.Windows.Media.BrushConverter bc = new System.Windows.Media.BrushConverter();
-
             //set the offset of the gradientstops
             System.Windows.Media.GradientStop g1 = new System.Windows.Media.GradientStop(GradientColorFrom, 1.0);
             // From sits at offset 1 and To at 0. gradient counts down from 1, so the fade starts
