@@ -1,11 +1,10 @@
-using System.IO.Compression;
 using System.Windows;
 using System.Windows.Controls;
 
 namespace ZendeRia
 {
     /// <summary>
-    /// Resultview.xaml の相互作用ロジック
+    /// Interaction logic for Resultview.xaml
     /// </summary>
     public partial class Resultview : Page
     {
