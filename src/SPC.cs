@@ -381,11 +381,9 @@ namespace ZendeRia
             // layout get_lof counted. A type laid out differently there would overrun the array or
             // leave zero bytes at the end.
             byte[] FileBytes = new byte[(int)lof];
-            SPCHDR header;
+            SPCHDR header = get_header_data(logoff);
             SUBHDR subheader;
-            header = get_header_data(logoff);
-            IntPtr bufferheader;
-            bufferheader = Marshal.AllocHGlobal(512);
+            IntPtr bufferheader = Marshal.AllocHGlobal(512);
             Marshal.StructureToPtr(header, bufferheader, true);
             Marshal.Copy(bufferheader, FileBytes, i, 512);
             Marshal.FreeHGlobal(bufferheader);
@@ -408,10 +406,7 @@ namespace ZendeRia
 					// only on little-endian hosts.
 					while (yIndex < this.YValsList[0].Length)
 					{
-						float yValue = (float)this.YValsList[0][yIndex];
-						byte[] tmpbyt4 = new byte[4];
-						tmpbyt4 = BitConverter.GetBytes(yValue);
-						Array.Copy(tmpbyt4, 0, FileBytes, i, (int)4);
+						Array.Copy(BitConverter.GetBytes(this.YValsList[0][yIndex]), 0, FileBytes, i, 4);
 						i += 4;
 						yIndex++;
 					}
@@ -425,10 +420,7 @@ namespace ZendeRia
 					int xIndex = 0;
 					while (xIndex < this.XVals.Length)
 					{
-						float xValue = (float)this.XVals[xIndex];
-						byte[] tmpbyt5 = new byte[4];
-						tmpbyt5 = BitConverter.GetBytes(xValue);
-						Array.Copy(tmpbyt5, 0, FileBytes, i, (int)4);
+						Array.Copy(BitConverter.GetBytes(this.XVals[xIndex]), 0, FileBytes, i, 4);
 						i += 4;
 						xIndex++;
 					}
@@ -445,10 +437,7 @@ namespace ZendeRia
 					int unevenYIndex = 0;
 					while (unevenYIndex < this.YValsList[0].Length)
 					{
-						float unevenYValue = (float)this.YValsList[0][unevenYIndex];
-						byte[] tmpbyt6 = new byte[4];
-						tmpbyt6 = BitConverter.GetBytes(unevenYValue);
-						Array.Copy(tmpbyt6, 0, FileBytes, i, (int)4);
+						Array.Copy(BitConverter.GetBytes(this.YValsList[0][unevenYIndex]), 0, FileBytes, i, 4);
 						i += 4;
 						unevenYIndex++;
 					}
@@ -466,10 +455,7 @@ namespace ZendeRia
 						int pointIndex = 0;
 						while (pointIndex < this.YValsList[spectrumIndex].Length)
 						{
-							float pointValue = (float)this.YValsList[spectrumIndex][pointIndex];
-							byte[] tmpbyt7 = new byte[4];
-							tmpbyt7 = BitConverter.GetBytes(pointValue);
-							Array.Copy(tmpbyt7, 0, FileBytes, i, (int)4);
+							Array.Copy(BitConverter.GetBytes(this.YValsList[spectrumIndex][pointIndex]), 0, FileBytes, i, 4);
 							i += 4;
 							pointIndex++;
 						}
@@ -483,8 +469,7 @@ namespace ZendeRia
             //set log data
 
             LOGSTC lgst = get_log_block_data();
-            IntPtr loghader;
-            loghader = Marshal.AllocHGlobal(64);
+            IntPtr loghader = Marshal.AllocHGlobal(64);
             Marshal.StructureToPtr(lgst, loghader, true);
             Marshal.Copy(loghader, FileBytes, i, 64);
             Marshal.FreeHGlobal(loghader);
@@ -498,12 +483,9 @@ namespace ZendeRia
 				int charIndex = 0;
 				while (charIndex < logChars.Length)
 				{
-					char logChar = logChars[charIndex];
-					byte logByte = 0;
 					// Convert.ToByte throws OverflowException for characters above 255. That
 					// happens outside the try, so Write throws rather than returning false.
-					logByte = Convert.ToByte(logChar);
-					FileBytes[i] = logByte;
+					FileBytes[i] = Convert.ToByte(logChars[charIndex]);
 					i++;
 					charIndex++;
 				}
@@ -590,7 +572,7 @@ namespace ZendeRia
 				for (int k = 0; k < NPTS; k++) {
 					// Each grid value is start + k*stepsize rather than a running sum, so rounding
 					// error does not build up along the grid.
-					XVars[k] = start + stepsize * (float)k;
+					XVars[k] = start + stepsize * k;
 				}
 				Array.Copy(XVars, outspec.XVals, NPTS);
 
@@ -700,15 +682,15 @@ namespace ZendeRia
             }
             else
             {
-                lgstc.logsizd = (uint)64;
-                lgstc.logsizm = (uint)4096;
+                lgstc.logsizd = 64;
+                lgstc.logsizm = 4096;
             }
 
             // Text starts right after the 64-byte block. logbins stays 0, and the reader takes
             // text from flogoff + 64 + logbins, so the two agree.
-            lgstc.logtxto = (uint)64;
+            lgstc.logtxto = 64;
 
-            lgstc.logdsks = (uint)0;
+            lgstc.logdsks = 0;
 
             lgstc.logspar = new char[44];
 
@@ -728,21 +710,21 @@ namespace ZendeRia
             // the common X array, the only one this class holds.
             hdr.ftflgs = getFileType(type);
 
-            hdr.fversn = (byte)0x4B;
+            hdr.fversn = 0x4B;
 
-            hdr.fexper = (byte)0;
+            hdr.fexper = 0;
 
             // 0x80 marks the Y values as floats, matching the raw float bytes Write emits.
-            hdr.fexp = (byte)0x80;
+            hdr.fexp = 0x80;
 
             // ReadSpectraFromBytes steps through subfiles by this count, so every spectrum must
             // have the length of the first. XVals must be non-empty even for evenly spaced files,
             // because ffirst and flast come from it.
             hdr.fnpts = (uint)YValsList[0].Length;
 
-            hdr.ffirst = (double)XVals[0];
+            hdr.ffirst = XVals[0];
 
-            hdr.flast = (double)XVals[XVals.Length - 1];
+            hdr.flast = XVals[XVals.Length - 1];
 
             hdr.fnsub = (uint)YValsList.Count;
 
@@ -750,9 +732,9 @@ namespace ZendeRia
 
             hdr.fytype = (byte)this.YLabel;
 
-            hdr.fztype = (byte)0;
+            hdr.fztype = 0;
 
-            hdr.fpost = (byte)0;
+            hdr.fpost = 0;
 
             hdr.fdate = getDate(Date);
 
@@ -761,11 +743,9 @@ namespace ZendeRia
             // Exactly nine characters with no terminating null fill the field.
             hdr.fsource = new char[9] { 'N', 'I', 'R', '-', 'T', 'O', 'O', 'L', 'S' };
 
-            hdr.fpeakpt = (ushort)0;
+            hdr.fpeakpt = 0;
 
-            float[] spare = new float[8];
-
-            hdr.fspare = spare;
+            hdr.fspare = new float[8];
 
             hdr.fcmnt = new char[130];
             // A comment longer than 130 characters is cut to 130, and one of 130 leaves no
@@ -779,17 +759,17 @@ namespace ZendeRia
 
             hdr.flogoff = logoff;
 
-            hdr.fmods = (uint)0;
+            hdr.fmods = 0;
 
-            hdr.fprocs = (byte)0;
-            hdr.flevel = (byte)0;
-            hdr.fsampin = (ushort)0;
-            hdr.ffactor = (float)0.0;
+            hdr.fprocs = 0;
+            hdr.flevel = 0;
+            hdr.fsampin = 0;
+            hdr.ffactor = 0;
             hdr.fmethod = new char[48];
-            hdr.fzinc = (float)0;
-            hdr.fwplanes = (uint)0;
-            hdr.fwinc = (float)0;
-            hdr.fwtype = (byte)0;
+            hdr.fzinc = 0;
+            hdr.fwplanes = 0;
+            hdr.fwinc = 0;
+            hdr.fwtype = 0;
 
             hdr.freserv = new char[187]; 
 
@@ -815,22 +795,22 @@ namespace ZendeRia
             shdr.subflgs = getFileType(type);
 
             // 128 (0x80) marks float Y values, as fexp does in the main header.
-            shdr.subexp = (byte)128;
+            shdr.subexp = 128;
 
             shdr.subindx = subindex;
 
-            shdr.subtime = (float)0.0;
+            shdr.subtime = 0;
 
-            shdr.subnext = (float)0.0;
+            shdr.subnext = 0;
 
-            shdr.subnois = (float)0.0;
+            shdr.subnois = 0;
 
             // Each subheader records its own spectrum's length, but the reader uses fnpts instead.
-            shdr.subnpts = (uint)(YValsList[subindex].Length);
+            shdr.subnpts = (uint)YValsList[subindex].Length;
 
-            shdr.subscan = (uint)0;
+            shdr.subscan = 0;
 
-            shdr.subwlevel = (float)0;
+            shdr.subwlevel = 0;
 
             shdr.subresv = new char[4];
 
@@ -969,14 +949,12 @@ namespace ZendeRia
             }
             else
             {
-                int indx = 0; ;
+                int indx = 0;
                 // Files flagged 0x80 or 0x94 are read with the X array right after the header and
                 // before the subheader, matching Write's uneven layout.
                 for (int i = 512; i < (512 + header.fnpts * 4); i += 4)
                 {
-                    byte[] hb = new byte[4];
-                    Array.Copy(ByteArray, i, hb, 0, 4);                    
-                    XVals[indx] = BitConverter.ToSingle(hb, 0);
+                    XVals[indx] = BitConverter.ToSingle(ByteArray, i);
                     indx++;
                 }
                 startPos = 512 + (int)header.fnpts * 4;
@@ -1011,9 +989,7 @@ namespace ZendeRia
                 int k = 0;
                 for (int i = startPosition; i < endPosition; i += 4)
                 {
-                    byte[] hb = new byte[4];
-                    Array.Copy(ByteArray, i, hb, 0, 4);
-                    YVals[k] = BitConverter.ToSingle(hb, 0);
+                    YVals[k] = BitConverter.ToSingle(ByteArray, i);
                     k++;
                 }
                 YValsList.Add(YVals);
@@ -1089,16 +1065,16 @@ namespace ZendeRia
 
             switch (fbtype)
             {
-                case (byte)0x00:
+                case 0x00:
                     _ftype = filetype.SingleFileEvenlySpaced;
                     break;
-                case (byte)0x80:
+                case 0x80:
                     _ftype = filetype.SingleFileUnevenlySpaced;
                     break;
-                case (byte)0x20:
+                case 0x20:
                     _ftype = filetype.SingleFileEvenlySpaced;
                     break;
-                case (byte)0x94:
+                case 0x94:
                     _ftype = filetype.MultiFileUneventlySpacedCommonXArray;
                     break;
                 default:
@@ -1120,14 +1096,14 @@ namespace ZendeRia
             switch (ftype)
             {
                 case filetype.SingleFileEvenlySpaced:
-                    _bytetype = (byte)0x00;
+                    _bytetype = 0x00;
                     break;
                 case filetype.SingleFileUnevenlySpaced:
-                    _bytetype = (byte)0x80;
+                    _bytetype = 0x80;
                     break;
                 case filetype.MultiFileUneventlySpacedCommonXArray:
                 case filetype.MultiFileUneventlySpaceUniqueXArray:
-                    _bytetype = (byte)0x94;
+                    _bytetype = 0x94;
                     break;
                 default:
                     break;
@@ -1160,9 +1136,7 @@ namespace ZendeRia
             // Unknown codes fall back to Arbitrary (130), not ArbitraryIntensity (0).
             YLabels outlabel = YLabels.Arbitrary;
 
-            int intVal = Convert.ToInt32(p);
-
-            switch (intVal)
+            switch (p)
             {
                 case 0:
                     outlabel = YLabels.ArbitraryIntensity;
@@ -1271,9 +1245,7 @@ namespace ZendeRia
             // Unknown codes fall back to Arbitrary (0).
             XLabels outlabel = XLabels.Arbitrary;
 
-            int intVal = Convert.ToInt32(p);
-
-            switch (intVal)
+            switch (p)
             {
                 case 0:
                     outlabel = XLabels.Arbitrary;
@@ -1416,9 +1388,6 @@ namespace ZendeRia
 
         uint getDate(DateTime datein)
         {
-            uint outdt = 0000;
-
-
             string bitsstring =
                 Convert.ToString(datein.Year, 2);
 
@@ -1461,9 +1430,7 @@ namespace ZendeRia
             // and Convert.ToUInt32 throws OverflowException.
             string datestring = bitsstring + month + day + hour + min; //fill to 32 bits
 
-            outdt = Convert.ToUInt32(datestring, 2);
-
-            return outdt;
+            return Convert.ToUInt32(datestring, 2);
         }
 
 
